@@ -44,7 +44,7 @@ namespace ApexZDriver.Instrument.JsonInterfaces
         public async Task<bool> Connect(Uri remoteUri)
         {
             var taskCompletionSource = new TaskCompletionSource<bool>();
-            socket = new WebSocket(remoteUri.AbsoluteUri);
+            socket = new WebSocket(remoteUri.AbsoluteUri) { Proxy = new SocketConnector() };
             socket.Closed += (sender, args) => { OnDisconnect?.Invoke(this, args.ToString()); };
             socket.MessageReceived += MessageRecived;
             socket.Opened += (sender, args) =>

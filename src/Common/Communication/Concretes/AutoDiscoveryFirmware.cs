@@ -1,0 +1,7 @@
+namespace ApexZDriver.Communication.Concretes
+{
+    public class AutoDiscoveryFirmware
+    {
+        public string Mean { get; set; }
+    }
+}

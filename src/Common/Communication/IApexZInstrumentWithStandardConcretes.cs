@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace ApexZDriver.Communication
+{
+    public interface IApexZInstrumentWithStandardConcretes : IApexZInstrumentBase
+    {
+        Task<IInstrumentConfigWithName> GetConfig(int timeOutMilliseconds, bool enableJsonExceptions);
+    }
+}

@@ -1,0 +1,7 @@
+namespace ApexZDriver.Communication
+{
+    public interface IInstrumentConfigBase
+    {
+        Validation Validation { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ApexZDriver.Communication
+{
+    public interface IInstrumentConfigWithName
+    {
+        string ConfigName { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ApexZDriver.Communication
+{
+    public interface IInstrumentSettingsBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace ApexZDriver.v200.Concretes
+{
+    public class CsvFormatOptions : FormatOptions<CsvFormatOptions>
+    {
+    }
+}

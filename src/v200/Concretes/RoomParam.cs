@@ -1,0 +1,8 @@
+using ApexZDriver.Communication.Concretes;
+
+namespace ApexZDriver.v200.Concretes
+{
+    public class RoomParam : ConcreteBase
+    {
+    }
+}

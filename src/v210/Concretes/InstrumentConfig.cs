@@ -1,0 +1,22 @@
+using System.Collections.ObjectModel;
+using ApexZDriver.Communication;
+using Newtonsoft.Json;
+
+namespace ApexZDriver.v210.Concretes
+{
+    public class InstrumentConfig : InstrumentConfigBase, IInstrumentConfigWithName
+    {
+        [JsonIgnore]
+        public string ConfigName { get; set; }
+
+        public InstrumentSettings Settings { get; set; }
+
+        public ObservableCollection<Recipe> Recipes { get; set; }
+
+        public ObservableCollection<Certification> Certifications { get; set; }
+
+        public ObservableCollection<UserGroup> UserGroups { get; set; }
+
+        public ObservableCollection<User> Users { get; set; }
+    }
+}

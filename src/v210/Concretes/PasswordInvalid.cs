@@ -1,0 +1,8 @@
+using ApexZDriver.Communication.Concretes;
+
+namespace ApexZDriver.v210.Concretes
+{
+    public class PasswordInvalid : ConcreteBase
+    {
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections.ObjectModel;
+using ApexZDriver.Communication;
+using ApexZDriver.v210.Concretes;
+using Newtonsoft.Json;
+
+namespace ApexZDriver.v220.Concretes
+{
+    public class InstrumentConfig : InstrumentConfigBase, IInstrumentConfigWithName
+    {
+        [JsonIgnore]
+        public string ConfigName { get; set; }
+
+        public InstrumentSettings Settings { get; set; }
+
+        public ObservableCollection<Recipe> Recipes { get; set; }
+
+        public ObservableCollection<Certification> Certifications { get; set; }
+
+        public ObservableCollection<DataTag> DataTags { get; set; }
+
+        public ObservableCollection<UserGroup> UserGroups { get; set; }
+    }
+}
