@@ -108,29 +108,17 @@ namespace ApexZDriver.Tests
         {
             using (var device = new ApexZDevice("2.3.0", ApexZDevice.Template(ApexConfigType.ApexZ50Standard, "2.03")))
             {
-                var config = await ConfigurationHelper.GetInstrumentConfig(new AutoDiscoverResponse { DeviceIp = "127.0.0.1", Port = device.Port, Firmware = new AutoDiscoveryFirmware { Mean = "2.3.0" } });
+                var apex = new AutoDiscoverResponse { DeviceIp = "127.0.0.1", Port = device.Port, Firmware = new AutoDiscoveryFirmware { Mean = "2.3.0" } };
 
-                var config230 = Assert.IsType<v230.Concretes.InstrumentConfig>(config);
-                Assert.Equal("ApexZ50", config230.Validation.Model);
+                var config = Assert.IsType<v230.Concretes.InstrumentConfig>(await ConfigurationHelper.GetInstrumentConfig(apex));
+                Assert.Equal("ApexZ50", config.Validation.Model);
                 Assert.True(device.Printed("logout"));
+                Assert.Equal("ApexZ50", (await ConfigurationHelper.Convert<v230.Concretes.InstrumentConfig>(apex)).Validation.Model);
             }
         }
 
         [Fact]
-        public async Task GetInstrumentConfigConvertsTheConfigAndSettingsOfA1xDeviceTo200()
-        {
-            using (var device = new ApexZDevice("1.0.5"))
-            {
-                var config = await ConfigurationHelper.GetInstrumentConfig(new AutoDiscoverResponse { DeviceIp = "127.0.0.1", Port = device.Port, Firmware = new AutoDiscoveryFirmware { Mean = "1.0.5" } });
-
-                var config200 = Assert.IsType<v200.Concretes.InstrumentConfig>(config);
-                Assert.Equal("Cleanroom A", Assert.Single(config200.Groups).Name);
-                Assert.Equal("Manual", config200.Settings.zeroCountParam.mode);
-            }
-        }
-
-        [Fact]
-        public async Task SaveAndConvertTheConfigOfADevice()
+        public async Task SaveAndConvertTheConfigOfA1xDevice()
         {
             using (var device = new ApexZDevice("1.0.5"))
             {
@@ -140,6 +128,8 @@ namespace ApexZDriver.Tests
                 Assert.Equal(path, await ConfigurationHelper.SaveConfigToFile(apex, path));
                 var saved = Assert.IsType<v200.Concretes.InstrumentConfig>(ConfigurationHelper.GetInstrumentConfig(new FileInfo(path)));
                 Assert.Equal("Device", saved.ConfigName);
+                Assert.Equal("Cleanroom A", Assert.Single(saved.Groups).Name);
+                Assert.Equal("Manual", saved.Settings.zeroCountParam.mode);
 
                 var stream = new MemoryStream();
                 await ConfigurationHelper.SaveConfigToStream(apex, stream);

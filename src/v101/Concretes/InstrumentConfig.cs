@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using ApexZDriver.Communication;
+using Newtonsoft.Json.Linq;
 
 namespace ApexZDriver.v101.Concretes
 {
@@ -8,5 +9,9 @@ namespace ApexZDriver.v101.Concretes
         public ObservableCollection<Room> Rooms { get; set; }
 
         public ObservableCollection<Recipe> Recipes { get; set; }
+
+        public ObservableCollection<JObject> Locations { get; set; }
+
+        public ObservableCollection<JObject> Users { get; set; }
     }
 }
