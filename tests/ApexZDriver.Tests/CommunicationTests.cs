@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using ApexZDriver.Communication;
 using ApexZDriver.Communication.Concretes;
 using ApexZDriver.Instrument;
 using ApexZDriver.Instrument.Exceptions;

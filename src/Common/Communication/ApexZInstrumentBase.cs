@@ -11,7 +11,7 @@ namespace ApexZDriver.Communication
     /// </summary>
     public abstract class ApexZInstrumentBase : IApexZInstrumentBase
     {
-        public IApexZCommunication Communication { get; }
+        protected IApexZCommunication Communication { get; }
 
         public AutoDiscoverResponse InstrumentInfo { get; }
 
