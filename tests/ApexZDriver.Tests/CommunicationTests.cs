@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
+using ApexZDriver.Communication;
 using ApexZDriver.Communication.Concretes;
+using ApexZDriver.Communication.MessageHandler;
 using ApexZDriver.Instrument;
 using ApexZDriver.Instrument.Exceptions;
 using ApexZDriver.Instrument.JsonInterfaces;
@@ -84,6 +88,40 @@ namespace ApexZDriver.Tests
                 var connection = SerialService.Current.GetSerialConnection(device.SerialPort);
                 await Assert.ThrowsAsync<ApexZUnsupportedDeviceException>(() => ApexFactory.Connect(device.SerialPort));
                 Assert.NotSame(connection, SerialService.Current.GetSerialConnection(device.SerialPort));
+            }
+        }
+
+        [Fact]
+        public async Task ALateAnswerIsNotTakenForTheNextRequest()
+        {
+            var socket = new SilentSocket();
+            var communication = new ApexZCommunication(socket, 100);
+            Assert.Null(await communication.Send(new JsonMessageHeader("read", "config"), 0, false));
+
+            var next = communication.Send(new JsonMessageHeader("read", "instrumentSettings"), 0, false);
+            socket.Answer("config");
+            Assert.True(SpinWait.SpinUntil(() => socket.Sent.Count == 2, 1000));
+            socket.Answer("instrumentSettings");
+            Assert.Equal("instrumentSettings", await next);
+        }
+
+        /// <summary>A connection whose instrument answers only when the test says so.</summary>
+        private class SilentSocket : IJsonSocket
+        {
+            public event ConnectEvent OnConnect { add { } remove { } }
+            public event DisconnectEvent OnDisconnect { add { } remove { } }
+            public event NewMessageEvent OnNewMessage;
+
+            public ConcurrentQueue<string> Sent { get; } = new ConcurrentQueue<string>();
+
+            public void Send(string message)
+            {
+                Sent.Enqueue(message);
+            }
+
+            public void Answer(string message)
+            {
+                OnNewMessage?.Invoke(message);
             }
         }
 

@@ -73,21 +73,28 @@ namespace ApexZDriver.Communication
 
         /// <summary>
         /// Sends one request and waits for the instrument's answer; one request is in flight at a time.
+        /// The answer to a request that timed out may still come: the next request waits for it, up to its own timeout,
+        /// so that it isn't taken for that request's answer.
         /// </summary>
         /// <returns>the answer, or null when none came within the timeout (0: this communication's own)</returns>
         public async Task<string> Send(JsonMessageHeader message, int timeOutMilliseconds, bool enableJsonExceptions)
         {
             await sendLock.WaitAsync().ConfigureAwait(false);
+            var timedOut = false;
             try
             {
+                var timeOut = timeOutMilliseconds > 0 ? timeOutMilliseconds : this.timeOutMilliseconds;
+                if (pendingAnswer != null)
+                    await Task.WhenAny(pendingAnswer.Task, Task.Delay(timeOut)).ConfigureAwait(false);
                 var answer = pendingAnswer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
                 Connection.Send(JsonConvert.SerializeObject(message));
-                var timeOut = Task.Delay(timeOutMilliseconds > 0 ? timeOutMilliseconds : this.timeOutMilliseconds);
-                return await Task.WhenAny(answer.Task, timeOut).ConfigureAwait(false) == answer.Task ? answer.Task.Result : null;
+                timedOut = await Task.WhenAny(answer.Task, Task.Delay(timeOut)).ConfigureAwait(false) != answer.Task;
+                return timedOut ? null : answer.Task.Result;
             }
             finally
             {
-                pendingAnswer = null;
+                if (!timedOut)
+                    pendingAnswer = null;
                 sendLock.Release();
             }
         }

@@ -95,10 +95,9 @@ namespace ApexZDriver.Instrument.JsonInterfaces
 
                                 isConnected = true;
                             }
-                            catch (Exception error)
+                            catch (Exception)
                             {
-                                if (error.Message.Contains("Device Error"))
-                                    ClosePort(false);
+                                ClosePort(false);
 
                                 isConnected = false;
                             }
@@ -179,6 +178,8 @@ namespace ApexZDriver.Instrument.JsonInterfaces
             }
             catch (Exception)
             {
+                if (!((CancellationTokenSource)cancellationObject).IsCancellationRequested)
+                    ClosePort();
             }
         }
 
