@@ -237,20 +237,20 @@ namespace ApexZDriver.Instrument
                         else
                         {
                             int nextCertificationNumber = newInstrumentConfig.Certifications.Any() ? newInstrumentConfig.Certifications.Max(c => c.certificationNumber) + 1 : 1;
-                            var oldCertificationAsNewRecipe = ApexZDriver.v200.Concretes.Certification.CreateNewEmptyCertification(recipe.name, nextCertificationNumber);
+                            var oldRecipeAsNewCertification = ApexZDriver.v200.Concretes.Certification.CreateNewEmptyCertification(recipe.name, nextCertificationNumber);
 
-                            oldCertificationAsNewRecipe.locations.Clear();
+                            oldRecipeAsNewCertification.locations.Clear();
                             foreach (int location in recipe.locations)
                             {
-                                oldCertificationAsNewRecipe.locations.Add(location);
+                                oldRecipeAsNewCertification.locations.Add(location);
                             }
 
-                            oldCertificationAsNewRecipe.certificationType = recipe.recipeType;
-                            oldCertificationAsNewRecipe.roomParam = JsonConvert.DeserializeObject<ApexZDriver.v200.Concretes.RoomParam>(JsonConvert.SerializeObject(recipe.roomParam));
-                            oldCertificationAsNewRecipe.sampleParam = JsonConvert.DeserializeObject<ApexZDriver.v200.Concretes.SampleParam>(JsonConvert.SerializeObject(recipe.sampleParam));
-                            oldCertificationAsNewRecipe.alarmParam = JsonConvert.DeserializeObject<ApexZDriver.v200.Concretes.AlarmParam>(JsonConvert.SerializeObject(recipe.particleParam));
-                            oldCertificationAsNewRecipe.channelParam = JsonConvert.DeserializeObject<ApexZDriver.v200.Concretes.ChannelParam>(JsonConvert.SerializeObject(recipe.particleParam));
-                            newInstrumentConfig.Certifications.Add(oldCertificationAsNewRecipe);
+                            oldRecipeAsNewCertification.certificationType = recipe.recipeType;
+                            oldRecipeAsNewCertification.roomParam = JsonConvert.DeserializeObject<ApexZDriver.v200.Concretes.RoomParam>(JsonConvert.SerializeObject(recipe.roomParam));
+                            oldRecipeAsNewCertification.sampleParam = JsonConvert.DeserializeObject<ApexZDriver.v200.Concretes.SampleParam>(JsonConvert.SerializeObject(recipe.sampleParam));
+                            oldRecipeAsNewCertification.alarmParam = JsonConvert.DeserializeObject<ApexZDriver.v200.Concretes.AlarmParam>(JsonConvert.SerializeObject(recipe.particleParam));
+                            oldRecipeAsNewCertification.channelParam = JsonConvert.DeserializeObject<ApexZDriver.v200.Concretes.ChannelParam>(JsonConvert.SerializeObject(recipe.particleParam));
+                            newInstrumentConfig.Certifications.Add(oldRecipeAsNewCertification);
                         }
                     }
 
@@ -329,15 +329,15 @@ namespace ApexZDriver.Instrument
                     adminUserGroup.type = "admin";
                     newInstrumentConfig.UserGroups.Add(adminUserGroup);
 
-                    var admin2UserGroup = GetPowerUserPermissionLevel(false);
-                    admin2UserGroup.userGroupNumber = 2;
-                    admin2UserGroup.priority = priority++;
-                    newInstrumentConfig.UserGroups.Add(admin2UserGroup);
+                    var powerUserGroup = GetPowerUserPermissionLevel(false);
+                    powerUserGroup.userGroupNumber = 2;
+                    powerUserGroup.priority = priority++;
+                    newInstrumentConfig.UserGroups.Add(powerUserGroup);
 
-                    var user3UserGroup = GetOperatorPermissionLevel(false);
-                    user3UserGroup.userGroupNumber = 3;
-                    user3UserGroup.priority = priority++;
-                    newInstrumentConfig.UserGroups.Add(user3UserGroup);
+                    var operatorUserGroup = GetOperatorPermissionLevel(false);
+                    operatorUserGroup.userGroupNumber = 3;
+                    operatorUserGroup.priority = priority++;
+                    newInstrumentConfig.UserGroups.Add(operatorUserGroup);
 
                     var unassignedUserGroup = ApexZDriver.v210.Concretes.UserGroup.CreateDefault("Unassigned", 1, priority++, false);
                     unassignedUserGroup.type = "unassigned";
@@ -356,13 +356,13 @@ namespace ApexZDriver.Instrument
                         }
                         else if (oldUser.level == 2)
                         {
-                            admin2UserGroup.users.Add(newUser.userNumber.Value);
-                            newUser.userGroup.Add(admin2UserGroup.userGroupNumber);
+                            powerUserGroup.users.Add(newUser.userNumber.Value);
+                            newUser.userGroup.Add(powerUserGroup.userGroupNumber);
                         }
                         else
                         {
-                            user3UserGroup.users.Add(newUser.userNumber.Value);
-                            newUser.userGroup.Add(user3UserGroup.userGroupNumber);
+                            operatorUserGroup.users.Add(newUser.userNumber.Value);
+                            newUser.userGroup.Add(operatorUserGroup.userGroupNumber);
                         }
                     }
 

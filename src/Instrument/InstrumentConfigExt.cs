@@ -13,13 +13,13 @@ namespace ApexZDriver.Instrument
         }
         public static byte[] GenerateNewConfig(string embeddedResourceFilename, string configFileVersion)
         {
-            System.Reflection.Assembly ass;
+            System.Reflection.Assembly assembly;
             switch (configFileVersion)
             {
-                case "2.00": { ass = typeof(ApexZDriver.v200.ApexZInstrument).Assembly; break; }
-                case "2.01": { ass = typeof(ApexZDriver.v210.ApexZInstrument).Assembly; break; }
-                case "2.02": { ass = typeof(ApexZDriver.v220.ApexZInstrument).Assembly; break; }
-                case "2.03": { ass = typeof(ApexZDriver.v230.ApexZInstrument).Assembly; break; }
+                case "2.00": { assembly = typeof(ApexZDriver.v200.ApexZInstrument).Assembly; break; }
+                case "2.01": { assembly = typeof(ApexZDriver.v210.ApexZInstrument).Assembly; break; }
+                case "2.02": { assembly = typeof(ApexZDriver.v220.ApexZInstrument).Assembly; break; }
+                case "2.03": { assembly = typeof(ApexZDriver.v230.ApexZInstrument).Assembly; break; }
                 default:
                     {
                         return null;
@@ -27,7 +27,7 @@ namespace ApexZDriver.Instrument
             }
 
 
-            using (var stream = ass.GetManifestResourceStream(ass.GetManifestResourceNames().Single(manifestResourceName => manifestResourceName.EndsWith(embeddedResourceFilename))))
+            using (var stream = assembly.GetManifestResourceStream(assembly.GetManifestResourceNames().Single(manifestResourceName => manifestResourceName.EndsWith(embeddedResourceFilename))))
             {
                 using (var reader = new BinaryReader(stream))
                 {

@@ -23,7 +23,7 @@ namespace ApexZDriver.Instrument.JsonInterfaces
 
         public readonly string ComPort;
 
-        private Thread newT;
+        private Thread portHandlerThread;
         private SerialPortStream port;
 
 
@@ -90,8 +90,8 @@ namespace ApexZDriver.Instrument.JsonInterfaces
 
                                 port.Write(new byte[] { 0x01, 0x0a }, 0, 2);
 
-                                newT = new Thread(PortHandler) { Priority = ThreadPriority.Highest, IsBackground = true };
-                                newT.Start(portHandlerCancellationToken);
+                                portHandlerThread = new Thread(PortHandler) { Priority = ThreadPriority.Highest, IsBackground = true };
+                                portHandlerThread.Start(portHandlerCancellationToken);
 
                                 isConnected = true;
                             }
