@@ -427,7 +427,7 @@ namespace ApexZDriver.Instrument
                         certification.outputParam.printOptions.printDataTags = new System.Collections.ObjectModel.ObservableCollection<PrintOptionsDataTag>();
                     }
 
-                    var newSettings = newInstrumentConfig.Settings as ApexZDriver.v220.Concretes.InstrumentSettings;
+                    var newSettings = newInstrumentConfig.Settings;
                     newInstrumentConfig.DataTags = new System.Collections.ObjectModel.ObservableCollection<DataTag>();
 
                     foreach (var userGroup in newInstrumentConfig.UserGroups)
@@ -443,11 +443,10 @@ namespace ApexZDriver.Instrument
                     newSettings.outputParam.csvFormatOptions = ApexZDriver.v200.Concretes.CsvFormatOptions.CreateDefault(isNewOutput, false, true, newInstrumentConfig.Settings.displayParam.decimalMark);
                     newSettings.outputParam.pdfFormatOptions = ApexZDriver.v200.Concretes.PdfFormatOptions.CreateDefault(isNewOutput, false, false, newInstrumentConfig.Settings.displayParam.decimalMark);
 
-                    var newSettingsOuputParam = newSettings.outputParam as ApexZDriver.v200.Concretes.InstrumentSettingsOutputParam;
-                    if (newSettingsOuputParam != null)
+                    if (newSettings.outputParam != null)
                     {
-                        newSettingsOuputParam.printOptions.printBatch = null;
-                        newSettingsOuputParam.printOptions.printDataTags = new System.Collections.ObjectModel.ObservableCollection<PrintOptionsDataTag>();
+                        newSettings.outputParam.printOptions.printBatch = null;
+                        newSettings.outputParam.printOptions.printDataTags = new System.Collections.ObjectModel.ObservableCollection<PrintOptionsDataTag>();
                     }
 
                     IInstrumentSettingsBase configDefaultSettings;
@@ -507,7 +506,7 @@ namespace ApexZDriver.Instrument
                         userGroup.dataReportScreenPermissions.setAuditTrailComments = new ApexZDriver.v210.Concretes.UserGroupPermission() { execute = true };
                     }
 
-                    var newSettings = newInstrumentConfig.Settings as ApexZDriver.v230.Concretes.InstrumentSettings;
+                    var newSettings = newInstrumentConfig.Settings;
 
                     bool isNewOutput = InstrumentConfigExt.GetConfigType(newInstrumentConfig) == ApexConfigType.ApexZ3Standard;
                     newSettings.outputParam = ApexZDriver.v230.Concretes.InstrumentSettingsOutputParam.CreateDefault(true, isNewOutput, true, newInstrumentConfig.Settings.displayParam.decimalMark);

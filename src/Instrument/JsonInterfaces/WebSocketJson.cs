@@ -31,9 +31,8 @@ namespace ApexZDriver.Instrument.JsonInterfaces
             if (await communication.Connect(false, false).ConfigureAwait(false)==null)
                 throw new Exception("Opened Web-socket but it doesn't look like an apex!");
 
-            IApexZCommunication connection = communication;
             var apex = await communication.Connect(false, false);
-            return new ApexZInstrument(connection, apex);
+            return new ApexZInstrument(communication, apex);
         }
 
         public void Dispose()
